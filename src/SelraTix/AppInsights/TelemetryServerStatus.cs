@@ -1,0 +1,11 @@
+namespace SelraTix.AppInsights
+{
+    /// <summary>
+    /// Whether the telemetry servers answered.
+    /// </summary>
+    public enum TelemetryServerStatus
+    {
+        online,
+        offline
+    }
+}

@@ -36,12 +36,13 @@ namespace MpDev.Tests
         }
 
         /// <summary>
-        /// A folder holding a.txt and a package file listing the given files.
+        /// A folder holding files/a.txt and a package file listing the given files.
         /// </summary>
         private static string WritePackage(params string[] files)
         {
             string folder = Directory.CreateTempSubdirectory("mpdev").FullName;
-            File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+            Directory.CreateDirectory(Path.Combine(folder, "files"));
+            File.WriteAllText(Path.Combine(folder, "files", "a.txt"), "a");
             File.WriteAllText(Path.Combine(folder, "demo.json"), $"{{\"name\": \"Demo\", \"version\": \"$(Version)\", \"files\": [\"{string.Join("\", \"", files)}\"]}}");
             return folder;
         }
@@ -87,11 +88,12 @@ namespace MpDev.Tests
         }
 
         [Fact]
-        public void Build_PackageWithExistingFiles_Succeeds()
+        public void Build_RelativePackagePathWithWorkingDir_Succeeds()
         {
-            string folder = WritePackage("a.txt");
-
-            var (exitCode, output) = Run("build", Path.Combine(folder, "demo.json"), "--working-dir", folder, "--properties", "Version=1.2.0");
+            string workingDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(WritePackage("a.txt"));
+            var (exitCode, output) = Run("build", "demo.json", "--working-dir", "files", "--properties", "Version=1.2.0");
+            Directory.SetCurrentDirectory(workingDirectory);
 
             Assert.Equal(0, exitCode);
             Assert.Contains("--- Building Demo ---", output);
@@ -104,7 +106,7 @@ namespace MpDev.Tests
         {
             string folder = WritePackage("a.txt", "missing.txt");
 
-            var (exitCode, output) = Run("build", Path.Combine(folder, "demo.json"), "--working-dir", folder);
+            var (exitCode, output) = Run("build", Path.Combine(folder, "demo.json"), "--working-dir", Path.Combine(folder, "files"));
 
             Assert.Equal(1, exitCode);
             Assert.Contains("mpdev : error : File not found: missing.txt", output);

@@ -35,6 +35,21 @@ namespace MpDev.Tests
         }
 
         [Fact]
+        public void LicenseManager_Activate_UnsignedBase64UrlKey_IsRefusedWithItsLicense()
+        {
+            string folder = Directory.CreateTempSubdirectory("mpdev").FullName;
+
+            // Payload {"e":"a@b.c","o":"Ab~C","t":"E","exp":1900000000}, whose encoding holds '-'.
+            LicenseValidationResult result = NewLicenseManager(Path.Combine(folder, "user.txt"), Path.Combine(folder, "all-users.txt"))
+                .Activate("eyJlIjoiYUBiLmMiLCJvIjoiQWJ-QyIsInQiOiJFIiwiZXhwIjoxOTAwMDAwMDAwfQ.c2ln", true);
+
+            Assert.Equal(LicenseStatus.INVALID, result.Status);
+            Assert.Equal("Ab~C", result.License?.Org);
+            Assert.Equal("a@b.c", result.License?.Email);
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
         public void CLCommand_ParsesOptions()
         {
             CommandLineArg format = new ("--format", () => "true");

@@ -82,9 +82,9 @@ namespace SelraTix.Licensing.JWT
 
             try
             {
-                // Restores the stripped base64 padding. For example, a 10-character segment is
-                // padded to 12. URL-safe '-' and '_' are not mapped, so such payloads give null.
-                byte[] jsonBytes = Convert.FromBase64String(parts[0].PadRight(4 * ((parts[0].Length + 3) / 4), '='));
+                // Maps base64url back to base64 and restores the stripped padding. For example, a
+                // 10-character segment is padded to 12.
+                byte[] jsonBytes = Convert.FromBase64String(parts[0].Replace('-', '+').Replace('_', '/').PadRight(4 * ((parts[0].Length + 3) / 4), '='));
                 return JsonSerializer.Deserialize<License>(Encoding.UTF8.GetString(jsonBytes));
             }
             catch

@@ -148,8 +148,9 @@ namespace SelraTix.MpDev.Exe
 
                 if (ContainsParam(args, WorkingDirArg) && GetParamValue(args, WorkingDirArg) is string workingDir && workingDir.IsNotEmpty())
                 {
-                    // Changes the process working directory, so a relative package path given
-                    // earlier has already been checked against the old directory.
+                    // Changes the process working directory, so a relative package path is
+                    // resolved against the old directory first.
+                    packageFile = Path.GetFullPath(packageFile);
                     Directory.SetCurrentDirectory(workingDir);
                 }
                 

@@ -162,7 +162,7 @@ namespace SelraTix.MpDev.Exe
                 MpDevBuildTelemetryEvent telemetryEvent = new (_packageSerializer.Deserialize<SelraTix.Package.Package>(packageContent), licenseValidationResult.License);
                 // Sent in the background during the build and awaited in the finally below, so the
                 // event completes before the command returns.
-                var telemteryEventTask = _telemetryProvider.SendEvent(telemetryEvent);
+                var telemetryEventTask = _telemetryProvider.SendEvent(telemetryEvent);
 
                 lastMessage = string.Empty;
                 
@@ -205,7 +205,7 @@ namespace SelraTix.MpDev.Exe
                 {
 	                // A telemetry failure thrown here replaces any build exception and reaches the
 	                // generic handler below.
-	                telemteryEventTask.GetAwaiter().GetResult();
+	                telemetryEventTask.GetAwaiter().GetResult();
                 }
             }
             catch (ExitWithErrorException ex)
